@@ -9,6 +9,8 @@ namespace SetupDermExpertImagesFolder
     {
         static int Main(string[] args)
         {
+            if (args.Length == 0)
+                return -1;
             if (args[0].StartsWith("-registry:"))
             {
                 args[0] = args[0].Substring("-registry:".Length);
@@ -18,10 +20,11 @@ namespace SetupDermExpertImagesFolder
                 key = key.OpenSubKey(@"Software\Derm Mapper", true);
                 if (key == null)
                 {
-                    Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Derm Mapper");
+                    Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Derm Mapper").Close();
                     key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Derm Mapper", true);
                 }
                 key.SetValue("DataFolder", args[0]);
+                key.Close();
                 
             }
             return SetPermissions(args[0]);
@@ -40,6 +43,8 @@ namespace SetupDermExpertImagesFolder
                     new FileSystemAccessRule(
                         everyone,
                         FileSystemRights.FullControl,
+                        InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
+                        PropagationFlags.None,
                         AccessControlType.Allow);
 
                 security.ModifyAccessRule(AccessControlModification.Set, everyoneFileSystemAccessRule, out modified);
